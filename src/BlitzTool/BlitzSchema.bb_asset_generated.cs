@@ -120,4 +120,117 @@ namespace BlitzTool
             ((BlitzWord)AutoAnim).ToByteArray(array, (int)AutoAnim_Offset + offset);
         }
     } //End class
+
+    public class Scorpion_Interface : BlitzType
+    {
+        public byte[] Data = new byte[788];
+        public const int Data_Offset = 0;
+
+        public new const int SizeOf = 788;
+
+        public void FromByteArray(System.Collections.Generic.IList<byte> array, int offset)
+        {
+            for (var i = 0; i < 788; i++) Data[i] = array[(int)Data_Offset + offset + i];
+        }
+        public void ToByteArray(System.Collections.Generic.IList<byte> array, int offset)
+        {
+            for (var i = 0; i < 788; i++) array[(int)Data_Offset + offset + i] = Data[i];
+        }
+    } //End class
+
+    public class Scorpion_ImageData_Subframe_MD : BlitzType
+    {
+        public BlitzWord XOffset;
+        public const int XOffset_Offset = 0;
+        public BlitzWord YOffset;
+        public const int YOffset_Offset = 2;
+        public BlitzWord Size;
+        public const int Size_Offset = 4;
+        public BlitzWord Pattern;
+        public const int Pattern_Offset = 6;
+
+        public new const int SizeOf = 8;
+
+        public void FromByteArray(System.Collections.Generic.IList<byte> array, int offset)
+        {
+            ((BlitzWord)XOffset).FromByteArray(array, (int)XOffset_Offset + offset);
+            ((BlitzWord)YOffset).FromByteArray(array, (int)YOffset_Offset + offset);
+            ((BlitzWord)Size).FromByteArray(array, (int)Size_Offset + offset);
+            ((BlitzWord)Pattern).FromByteArray(array, (int)Pattern_Offset + offset);
+        }
+        public void ToByteArray(System.Collections.Generic.IList<byte> array, int offset)
+        {
+            ((BlitzWord)XOffset).ToByteArray(array, (int)XOffset_Offset + offset);
+            ((BlitzWord)YOffset).ToByteArray(array, (int)YOffset_Offset + offset);
+            ((BlitzWord)Size).ToByteArray(array, (int)Size_Offset + offset);
+            ((BlitzWord)Pattern).ToByteArray(array, (int)Pattern_Offset + offset);
+        }
+    } //End class
+
+    public class Scorpion_TileAnimFrame_MD : BlitzType
+    {
+        public BlitzWord Delay;
+        public const int Delay_Offset = 0;
+        public BlitzByte TileData;
+        public const int TileData_Offset = 2;
+        public BlitzByte LastFrame;
+        public const int LastFrame_Offset = 3;
+        public BlitzByte[] Pattern = new BlitzByte[128];
+        public const int Pattern_Offset = 4;
+
+        public new const int SizeOf = 132;
+
+        public void FromByteArray(System.Collections.Generic.IList<byte> array, int offset)
+        {
+            ((BlitzWord)Delay).FromByteArray(array, (int)Delay_Offset + offset);
+            ((BlitzByte)TileData).FromByteArray(array, (int)TileData_Offset + offset);
+            ((BlitzByte)LastFrame).FromByteArray(array, (int)LastFrame_Offset + offset);
+            for (var i = 0; i < 128; i++) ((BlitzByte)Pattern[i]).FromByteArray(array, (int)Pattern_Offset + offset + i);
+        }
+        public void ToByteArray(System.Collections.Generic.IList<byte> array, int offset)
+        {
+            ((BlitzWord)Delay).ToByteArray(array, (int)Delay_Offset + offset);
+            ((BlitzByte)TileData).ToByteArray(array, (int)TileData_Offset + offset);
+            ((BlitzByte)LastFrame).ToByteArray(array, (int)LastFrame_Offset + offset);
+            for (var i = 0; i < 128; i++) ((BlitzByte)Pattern[i]).ToByteArray(array, (int)Pattern_Offset + offset + i);
+        }
+    } //End class
+
+    public class Scorpion_TileAnimData_MD : BlitzType
+    {
+        public BlitzWord VDPOffset;
+        public const int VDPOffset_Offset = 0;
+        public BlitzWord TileAddressCount;
+        public const int TileAddressCount_Offset = 2;
+
+        public new const int SizeOf = 4;
+
+        public void FromByteArray(System.Collections.Generic.IList<byte> array, int offset)
+        {
+            ((BlitzWord)VDPOffset).FromByteArray(array, (int)VDPOffset_Offset + offset);
+            ((BlitzWord)TileAddressCount).FromByteArray(array, (int)TileAddressCount_Offset + offset);
+        }
+        public void ToByteArray(System.Collections.Generic.IList<byte> array, int offset)
+        {
+            ((BlitzWord)VDPOffset).ToByteArray(array, (int)VDPOffset_Offset + offset);
+            ((BlitzWord)TileAddressCount).ToByteArray(array, (int)TileAddressCount_Offset + offset);
+        }
+    } //End class
+
+    public class Scorpion_Header_Amiga : BlitzType
+    {
+        public BlitzWord ImageCount;
+        public const int ImageCount_Offset = 0;
+
+        public new const int SizeOf = 2;
+
+        public void FromByteArray(System.Collections.Generic.IList<byte> array, int offset)
+        {
+            ((BlitzWord)ImageCount).FromByteArray(array, (int)ImageCount_Offset + offset);
+        }
+        public void ToByteArray(System.Collections.Generic.IList<byte> array, int offset)
+        {
+            ((BlitzWord)ImageCount).ToByteArray(array, (int)ImageCount_Offset + offset);
+        }
+    } //End class
 } //End namespace

@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+
+namespace Assets.Scripts.Compiler
+{
+    public class Compiler_MegaDrive : Compiler_Base
+    {
+        public int MaxPatterns = 1536;
+        public List<int> MD_Pattern_Lookup = new List<int>();
+        public List<List<int>> MD_StreamedPatterns = new List<List<int>>();
+        public CartridgeBank imageBank;
+
+        private readonly Dictionary<int, List<int>> mapPatterns = new Dictionary<int, List<int>>();
+        private readonly Dictionary<int, List<int>> mapSubframes = new Dictionary<int, List<int>>();
+
+        public List<int> RequestMapPatterns(int mapId) => Request(mapPatterns, mapId);
+
+        public List<int> RequestMapSubframes(int mapId) => Request(mapSubframes, mapId);
+
+        private static List<int> Request(Dictionary<int, List<int>> lists, int mapId)
+        {
+            if (!lists.TryGetValue(mapId, out var list))
+            {
+                list = lists[mapId] = new List<int>();
+            }
+            return list;
+        }
+    }
+}
