@@ -11,12 +11,8 @@ namespace Scorpion.Tests
         {
             var bytes = new byte[Scorpion_MapRoot.SizeOf];
             new Random(7).NextBytes(bytes);
-            bytes[788] = 0x01;
-            bytes[789] = 0x3F;
-            bytes[812] = 0x80;
-            bytes[813] = 0x00;
-            bytes[814] = 0x12;
-            bytes[815] = 0x34;
+            new byte[] { 0x01, 0x3F }.CopyTo(bytes, 788);
+            new byte[] { 0x80, 0x00, 0x12, 0x34 }.CopyTo(bytes, 812);
 
             var root = new Scorpion_MapRoot();
             root.FromByteArray(bytes, 0);

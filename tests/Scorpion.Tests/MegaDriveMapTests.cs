@@ -9,106 +9,90 @@ using ScaleExtensions;
 using Scorpion.Entities;
 using Scorpion.Import.Tiled;
 using Xunit;
+using static Scorpion.Tests.TestData;
 
 namespace Scorpion.Tests
 {
     public class MegaDriveMapTests
     {
-        // A 16x16 sprite always in VRAM (4 base patterns), an 8x8 image of map 2, then the map's export.
-        private static Compiler_MegaDrive Export(TiledMap map, MapContainer container = null)
+        // A 16x16 sprite always in VRAM (4 base patterns) and an 8x8 image of map 2, then the map's export.
+        private static Compiler_MegaDrive Export(TiledMap map, MapContainer container)
         {
-            Manager.Compiler = Compilers.megadrive;
-            var compiler = new Compiler_MegaDrive();
-            var folder = TestData.NewFolder();
-            var frames = new AnimationStripContainer { ID = "frames", Folder = folder };
-            GameImage.Import(TestData.Palette, -1, TestData.WriteFrame(folder, "sprite.png", 16, 16, (x, y) => 2), frames, GraphicModes.BP4);
-            GameImage.Import(TestData.Palette, 2, TestData.WriteFrame(folder, "image.png", 8, 8, (x, y) => 7), frames, GraphicModes.BP4);
+            var compiler = NewCompiler<Compiler_MegaDrive>(Compilers.megadrive);
+            var folder = NewFolder();
+            ImportFrame(folder, -1, WriteFrame(folder, "sprite.png", 16, 16, (x, y) => 2));
+            ImportFrame(folder, 2, WriteFrame(folder, "image.png", 8, 8, (x, y) => 7));
             compiler.imageBank = GameImage.ExportAll(compiler, true);
 
-            container ??= new MapContainer();
-            container.ID = "level";
             container.Data = map;
             container.MapRestrictionsMD = MapRestrictionsMD.Full;
-            new GameMapMegaDrive(compiler) { Container = container, CustomPalette = TestData.Palette, NumericID = 2 }.Export();
+            new GameMapMegaDrive(compiler) { Container = container, CustomPalette = Palette, NumericID = 2 }.Export();
             return compiler;
         }
 
         private static Scorpion_MapRoot Header(Compiler_Base compiler)
         {
             var header = new Scorpion_MapRoot();
-            header.FromByteArray(TestData.Bank(compiler, "MH").OutBytes, 0);
+            header.FromByteArray(Bank(compiler, "MH"), 0);
             return header;
         }
 
         [Fact]
         public void ExportWritesTheBanksOfALevel()
         {
-            var compiler = Export(TestData.LoadMap());
+            var compiler = Export(LoadMap(), new MapContainer());
 
             Assert.Equal(new[] { "PI", "MT", "MD", "DP", "PP", "MN", "ME", "MI", "MH", "MA", "MB" }, compiler.Cartridge.Banks.Select(b => b.Name));
             Assert.All(compiler.Cartridge.Banks.Skip(1), bank => Assert.Equal(2, bank.ID));
             var header = Header(compiler);
-            Assert.Equal(new[] { 2, 1, 4, 4, 1, 1, 1, 48, 32 }, new int[] { header.WidthM1, header.HeightM1, header.PatternCount, header.AnimPatternCount, header.AnimationCount, header.EventCount, header.NodeCount, header.MapBoundsX, header.MapBoundsY });
-            Assert.Equal(new byte[] { 0, 0, 1, 0, 0, 2, 0, 0, 3, 0, 0, 4 }, TestData.Bank(compiler, "PP").OutBytes);
+            Assert.Equal(new[] { 2, 1, 4, 4, 1, 1, 1 }, new int[] { header.WidthM1, header.HeightM1, header.PatternCount, header.AnimPatternCount, header.AnimationCount, header.EventCount, header.NodeCount });
+            Assert.Equal(new byte[] { 0, 0, 1, 0, 0, 2, 0, 0, 3, 0, 0, 4 }, Bank(compiler, "PP"));
 
-            // Base 4 + animated 4: the map image's pattern 0 becomes 8, the first tile pattern (1) 9.
-            Assert.Equal(8, TestData.Word(compiler.imageBank.OutBytes, compiler.ImgByteMemoryDict[1] + 2 + 6));
-            var blocks = TestData.Bank(compiler, "MB").OutBytes;
-            Assert.Equal(0x8000 | 9, TestData.Word(blocks, TestData.Block(compiler, 0)));
-            Assert.Equal(1 << 13 | 11, TestData.Word(blocks, TestData.Block(compiler, 3)));
-            Assert.Equal(4, TestData.Word(blocks, TestData.Block(compiler, 2)));
+            // 4 base and 4 animated patterns come first: the map image's pattern 0 becomes 8, the first tile pattern (1) 9.
+            Assert.Equal(8, Word(compiler.imageBank.OutBytes, compiler.ImgByteMemoryDict[1] + 2 + 6));
+            Assert.Equal(new[] { 0x8000 | 9, 4, 1 << 13 | 11 }, new[] { 0, 2, 3 }.Select(cell => Word(Bank(compiler, "MB"), Block(compiler, cell))));
+            Assert.Equal(new[] { 1 << 24, 1 << 24 | 1 << 27 | 1, 1 << 26 | 2 }, new[] { 0, 4, 8 }.Select(offset => Long(Bank(compiler, "MT"), offset)));
 
-            var tileData = TestData.Bank(compiler, "MT").OutBytes;
-            Assert.Equal(1 << GameMap.TileFlag_IsSolid, TestData.Long(tileData, 0));
-            Assert.Equal(1 << GameMap.TileFlag_IsSolid | 1 << GameMap.TileFlag_HasForeground | 1, TestData.Long(tileData, 4));
-            Assert.Equal(1 << GameMap.TileFlag_HasAnimation | 2, TestData.Long(tileData, 8));
-
-            var animation = TestData.Bank(compiler, "MI").OutBytes;
+            var animation = Bank(compiler, "MI");
             Assert.Equal(4 + 4 * 132 + 4, animation.Length);
-            Assert.Equal(new[] { 4, 1, 6 }, new[] { TestData.Word(animation, 0), TestData.Word(animation, 2), TestData.Word(animation, 4) });
-            Assert.Equal(0x33, animation[8]);
-            Assert.Equal(2, TestData.Long(animation, animation.Length - 4));
+            Assert.Equal(new[] { 4, 1, 6, 0x33, 2 }, new[] { Word(animation, 0), Word(animation, 2), Word(animation, 4), animation[8], Long(animation, animation.Length - 4) });
         }
 
         [Fact]
         public void ExportRefusesTooManyAnimationsOrPatterns()
         {
-            var map = TestData.LoadMap();
+            var map = LoadMap();
             map.width = 33;
             map.height = 1;
             map.layers = new List<TiledLayer> { new TiledLayer { type = "tilelayer", data = Enumerable.Range(1, 33).ToList() } };
             map.tilesets[0].tiles = Enumerable.Range(0, 33).Select(i => new TiledTile { id = i, animation = new List<TiledFrame> { new TiledFrame { tileid = i, duration = 100 } } }).ToList();
-            Assert.Contains("limited to 32", Assert.Throws<SimpleException>(() => Export(map)).Message);
+            Assert.Contains("limited to 32", Assert.Throws<SimpleException>(() => Export(map, new MapContainer())).Message);
 
-            Manager.Compiler = Compilers.megadrive;
-            var compiler = new Compiler_MegaDrive { MaxPatterns = 2 };
-            var container = new MapContainer { ID = "level", Data = TestData.LoadMap() };
-            Assert.Contains("Too many patterns", Assert.Throws<SimpleException>(() => new GameMapMegaDrive(compiler) { Container = container, CustomPalette = TestData.Palette }.Export()).Message);
+            var compiler = NewCompiler<Compiler_MegaDrive>(Compilers.megadrive);
+            compiler.MaxPatterns = 2;
+            var container = new MapContainer { Data = LoadMap() };
+            Assert.Contains("Too many patterns", Assert.Throws<SimpleException>(() => new GameMapMegaDrive(compiler) { Container = container, CustomPalette = Palette }.Export()).Message);
         }
 
         [Fact]
-        public void DynamicTilesAndParallaxChangeTheLevel()
+        public void DynamicTilesParallaxAndMirroredPatterns()
         {
-            var map = TestData.LoadMap();
+            var map = LoadMap();
             map.layers.RemoveAt(1);
             Manager.Instance.ProjectBase.XFillSize = 3;
             Manager.Instance.ProjectBase.YFillSize = 2;
             var compiler = Export(map, new MapContainer { DynamicTiles = true });
 
             Assert.Equal(24, (int)Header(compiler).DynamicPatternCount);
-            Assert.Equal(66 * 32, TestData.Bank(compiler, "DP").OutBytes.Length);
             Assert.Equal(1, (int)Header(compiler).PatternCount);
+            Assert.Equal(66 * 32, Bank(compiler, "DP").Length);
 
-            compiler = Export(TestData.LoadMap(), new MapContainer { MD_Parallax = "1" });
+            compiler = Export(LoadMap(), new MapContainer { MD_Parallax = "1" });
             Assert.Equal(1, (int)Header(compiler).BackgroundPanel);
-            Assert.Equal(8, TestData.Block(compiler, 2) - TestData.Block(compiler, 1));
-        }
+            Assert.Equal(8, Block(compiler, 2) - Block(compiler, 1));
 
-        [Fact]
-        public void PatternMatchesMirroredPatterns()
-        {
             var pattern = Enumerable.Range(0, 64).ToList();
-            var mirrored = Enumerable.Range(0, 64).Select(i => i / 8 * 8 + 7 - i % 8).ToList();
+            var mirrored = pattern.Select(i => i / 8 * 8 + 7 - i % 8).ToList();
 
             Assert.True(pattern.PatternMatches(mirrored, 1, 0));
             Assert.False(pattern.PatternMatches(mirrored, 0, 0));

@@ -1,11 +1,11 @@
 using System.Linq;
-using Assets.Scripts;
 using Assets.Scripts.Compiler;
 using Assets.Scripts.Export.GameMap;
 using BlitzTool;
 using Scorpion.Entities;
 using Scorpion.Import.Tiled;
 using Xunit;
+using static Scorpion.Tests.TestData;
 
 namespace Scorpion.Tests
 {
@@ -13,17 +13,16 @@ namespace Scorpion.Tests
     {
         private static Compiler_NeoGeo Export(TiledMap map)
         {
-            Manager.Compiler = Compilers.neogeo;
-            var compiler = new Compiler_NeoGeo();
+            var compiler = NewCompiler<Compiler_NeoGeo>(Compilers.neogeo);
             var container = new MapContainer { ID = "level", Data = map, MapRestrictionsMD = MapRestrictionsMD.Full };
-            new GameMapNeoGeo(compiler) { Container = container, CustomPalette = TestData.Palette, NumericID = 1 }.Export();
+            new GameMapNeoGeo(compiler) { Container = container, CustomPalette = Palette, NumericID = 1 }.Export();
             return compiler;
         }
 
         [Fact]
         public void ExportAutoAnimatesAndSharesTiles()
         {
-            var map = TestData.LoadMap();
+            var map = LoadMap();
             map.tilesets[0].tiles[1].properties = null;
             map.layers[0].data[4] = 2;
 
@@ -31,8 +30,7 @@ namespace Scorpion.Tests
 
             Assert.Equal(new[] { "MB", "MH", "MA", "MT", "MD", "MN", "ME" }, compiler.Cartridge.Banks.Select(b => b.Name));
             Assert.All(compiler.Cartridge.Banks, bank => Assert.Equal(1, bank.ID));
-            var blocks = TestData.Bank(compiler, "MB").OutBytes;
-            var entries = Enumerable.Range(0, 6).Select(cell => TestData.Long(blocks, TestData.Block(compiler, cell))).ToArray();
+            var entries = Enumerable.Range(0, 6).Select(cell => Long(Bank(compiler, "MB"), Block(compiler, cell))).ToArray();
 
             Assert.Equal(4, entries[2] >> 16 & ~3);
             Assert.Equal(4, entries[2] & 15);
@@ -42,16 +40,16 @@ namespace Scorpion.Tests
             Assert.Equal(entries[0], entries[5]);
 
             var header = new Scorpion_MapRoot();
-            header.FromByteArray(TestData.Bank(compiler, "MH").OutBytes, 0);
+            header.FromByteArray(Bank(compiler, "MH"), 0);
             Assert.Equal(6 << 8, (int)header.AutoAnim);
         }
 
         [Fact]
         public void ExportRefusesUnsupportedAutoAnimations()
         {
-            Assert.Contains("Animate Properties", Assert.Throws<SimpleException>(() => Export(TestData.LoadMap())).Message);
+            Assert.Contains("Animate Properties", Assert.Throws<SimpleException>(() => Export(LoadMap())).Message);
 
-            var map = TestData.LoadMap();
+            var map = LoadMap();
             map.tilesets[0].tiles[1].properties = null;
             map.tilesets[0].tiles[1].animation.RemoveAt(3);
             Assert.Contains("only supported on 4 and 8", Assert.Throws<SimpleException>(() => Export(map)).Message);

@@ -12,17 +12,8 @@ namespace Assets.Scripts.Compiler
         private readonly Dictionary<int, List<int>> mapPatterns = new Dictionary<int, List<int>>();
         private readonly Dictionary<int, List<int>> mapSubframes = new Dictionary<int, List<int>>();
 
-        public List<int> RequestMapPatterns(int mapId) => Request(mapPatterns, mapId);
+        public List<int> RequestMapPatterns(int mapId) => mapPatterns.TryGetValue(mapId, out var list) ? list : mapPatterns[mapId] = new List<int>();
 
-        public List<int> RequestMapSubframes(int mapId) => Request(mapSubframes, mapId);
-
-        private static List<int> Request(Dictionary<int, List<int>> lists, int mapId)
-        {
-            if (!lists.TryGetValue(mapId, out var list))
-            {
-                list = lists[mapId] = new List<int>();
-            }
-            return list;
-        }
+        public List<int> RequestMapSubframes(int mapId) => mapSubframes.TryGetValue(mapId, out var list) ? list : mapSubframes[mapId] = new List<int>();
     }
 }

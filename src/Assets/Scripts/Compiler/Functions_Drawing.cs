@@ -37,7 +37,6 @@ namespace Assets.Scripts.Compiler
             return dictionaries;
         }
 
-        // The palette index of an image's pixel at x,y of its (mirrored) picture: 0 outside it; with no dictionary, 1 where it is opaque.
         public static int ReadIndex(Png bitmap, bool xFlipped, PaletteDictionary dictionary, int x, int y, int transparentModulus)
         {
             if (x >= bitmap.Width || y >= bitmap.Height)

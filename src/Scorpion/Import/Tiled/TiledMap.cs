@@ -13,8 +13,8 @@ namespace Scorpion.Import.Tiled
         public int height;
         public int tilewidth;
         public int tileheight;
-        public List<TiledLayer> layers = new List<TiledLayer>();
-        public List<TiledTileset> tilesets = new List<TiledTileset>();
+        public List<TiledLayer> layers;
+        public List<TiledTileset> tilesets;
 
         public static TiledMap Load(string path)
         {
@@ -29,7 +29,6 @@ namespace Scorpion.Import.Tiled
 
     public class TiledLayer
     {
-        public string name;
         public string type;
         public List<int> data;
         public List<TiledObject> objects;
@@ -60,7 +59,6 @@ namespace Scorpion.Import.Tiled
 
     public class TiledObject
     {
-        public string name;
         public string type;
         public double x;
         public double y;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Assets.Scripts.Compiler;
 using BlitzTool;
 using Scorpion.Entities;
@@ -20,33 +21,31 @@ namespace Assets.Scripts.Export.GameImage
             var image = PrepareConversion(out var rectangle, out var paletteDictionary, false, 0, 16, GraphicModes.BP4, 8);
             var targetPatterns = AssetBundleId < 0 ? megaDrive.MD_Pattern_Lookup : megaDrive.RequestMapPatterns(AssetBundleId);
 
-            var subframes = new List<Scorpion_ImageData_Subframe_MD>();
+            var subframes = new List<byte>();
             for (var pieceY = 0; pieceY < rectangle.Height; pieceY += 32)
             {
                 for (var pieceX = 0; pieceX < rectangle.Width; pieceX += 32)
                 {
                     var width = Math.Min(32, rectangle.Width - pieceX);
                     var height = Math.Min(32, rectangle.Height - pieceY);
-                    subframes.Add(new Scorpion_ImageData_Subframe_MD
+                    var subframe = new Scorpion_ImageData_Subframe_MD
                     {
                         XOffset = (BlitzWord)(rectangle.X + pieceX),
                         YOffset = (BlitzWord)(rectangle.Y + pieceY),
                         Size = (BlitzWord)((width / 8 - 1) << 2 | (height / 8 - 1)),
                         Pattern = (BlitzWord)targetPatterns.Count
-                    });
+                    };
+                    var bytes = new byte[Scorpion_ImageData_Subframe_MD.SizeOf];
+                    subframe.ToByteArray(bytes, 0);
+                    subframes.AddRange(bytes);
 
                     for (var cellX = 0; cellX < width; cellX += 8)
                     {
                         for (var cellY = 0; cellY < height; cellY += 8)
                         {
-                            var pattern = new List<int>();
-                            for (var y = 0; y < 8; y++)
-                            {
-                                for (var x = 0; x < 8; x++)
-                                {
-                                    pattern.Add(Functions_Drawing.ReadIndex(image.Bitmap, SourceFrame.XFlipped, paletteDictionary, rectangle.X + pieceX + cellX + x, rectangle.Y + pieceY + cellY + y, 16));
-                                }
-                            }
+                            var left = rectangle.X + pieceX + cellX;
+                            var top = rectangle.Y + pieceY + cellY;
+                            var pattern = Enumerable.Range(0, 64).Select(i => Functions_Drawing.ReadIndex(image.Bitmap, SourceFrame.XFlipped, paletteDictionary, left + i % 8, top + i / 8, 16)).ToList();
 
                             var index = megaDrive.MD_StreamedPatterns.FindIndex(p => p.PatternMatches(pattern, 0, 0));
                             if (index < 0)
@@ -60,22 +59,14 @@ namespace Assets.Scripts.Export.GameImage
                 }
             }
 
+            var count = subframes.Count / Scorpion_ImageData_Subframe_MD.SizeOf;
             var result = new List<byte>();
-            Functions_ByteSerialization.AddWord(result, subframes.Count);
-            foreach (var subframe in subframes)
-            {
-                var bytes = new byte[Scorpion_ImageData_Subframe_MD.SizeOf];
-                subframe.ToByteArray(bytes, 0);
-                result.AddRange(bytes);
-            }
-
+            Functions_ByteSerialization.AddWord(result, count);
+            result.AddRange(subframes);
             var location = FinishExport(compiler, result);
-            if (AssetBundleId >= 0)
+            for (var i = 0; i < count && AssetBundleId >= 0; i++)
             {
-                for (var i = 0; i < subframes.Count; i++)
-                {
-                    megaDrive.RequestMapSubframes(AssetBundleId).Add(location + 2 + i * Scorpion_ImageData_Subframe_MD.SizeOf);
-                }
+                megaDrive.RequestMapSubframes(AssetBundleId).Add(location + 2 + i * Scorpion_ImageData_Subframe_MD.SizeOf);
             }
         }
     }

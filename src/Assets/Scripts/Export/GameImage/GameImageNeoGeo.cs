@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Assets.Scripts.Compiler;
 using Scorpion.Entities;
 
@@ -26,14 +27,7 @@ namespace Assets.Scripts.Export.GameImage
             {
                 for (var tileY = 0; tileY < rectangle.Height; tileY += 16)
                 {
-                    var tile = new byte[256];
-                    for (var y = 0; y < 16; y++)
-                    {
-                        for (var x = 0; x < 16; x++)
-                        {
-                            tile[y * 16 + x] = (byte)Functions_Drawing.ReadIndex(image.Bitmap, SourceFrame.XFlipped, paletteDictionary, rectangle.X + tileX + x, rectangle.Y + tileY + y, 16);
-                        }
-                    }
+                    var tile = Enumerable.Range(0, 256).Select(i => (byte)Functions_Drawing.ReadIndex(image.Bitmap, SourceFrame.XFlipped, paletteDictionary, rectangle.X + tileX + i % 16, rectangle.Y + tileY + i / 16, 16)).ToArray();
                     Functions_ByteSerialization.AddLong(result, neoGeo.AddTile(tile, true));
                 }
             }

@@ -33,17 +33,7 @@ namespace Assets.Scripts.Export.GameMap
         public bool[,] HighPriorityForeground = new bool[2, 2];
         public bool[,] HighPriorityBackground = new bool[2, 2];
 
-        public SharedTileData SharedData
-        {
-            get
-            {
-                if (!SharedDataDict.TryGetValue(UniqueID, out var shared))
-                {
-                    shared = SharedDataDict[UniqueID] = new SharedTileData();
-                }
-                return shared;
-            }
-        }
+        public SharedTileData SharedData => SharedDataDict.TryGetValue(UniqueID, out var shared) ? shared : SharedDataDict[UniqueID] = new SharedTileData();
 
         public List<Png> GetTileBitmaps(GameMap map, out List<int> tileIDs, out List<TiledData> tilesData)
         {
@@ -52,17 +42,13 @@ namespace Assets.Scripts.Export.GameMap
             return tilesData.Select(d => d.Bitmap).ToList();
         }
 
-        public bool IsAnimated(GameMap map) => Tiles.Any(g => map.GetTileData(g).Tile?.animation != null);
+        public bool IsAnimated(GameMap map) => Tiles.Any(g => Frames(map, g) != null);
 
         public bool IsAnimatedProperty(GameMap map) => Tiles.Any(g => map.GetTileData(g).HasProperty("AnimateProperties"));
 
         public bool IsNeoAutoAnim(GameMap map) => IsAnimated(map);
 
-        public List<TileAnimationFrame> GetAnimatedFrames(GameMap map)
-        {
-            var gid = Tiles.First(g => map.GetTileData(g).Tile?.animation != null);
-            return Frames(map, gid);
-        }
+        public List<TileAnimationFrame> GetAnimatedFrames(GameMap map) => Tiles.Select(g => Frames(map, g)).First(frames => frames != null);
 
         public int AnimationFrameCount(GameMap map) => GetAnimatedFrames(map).Count;
 

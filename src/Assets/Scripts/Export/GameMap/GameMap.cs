@@ -45,29 +45,16 @@ namespace Assets.Scripts.Export.GameMap
         protected void ProcessMapTiles(Compilers target, bool dynamicTiles)
         {
             var map = Container.Data;
-            var tileLayers = map.layers.Where(l => l.type == "tilelayer").OrderBy(l => TiledProperty.IsTrue(l.properties, "Foreground")).ToList();
+            var layers = map.layers.Where(l => l.type == "tilelayer").ToLookup(l => TiledProperty.IsTrue(l.properties, "Foreground"));
             TileMap = new CombinedTileData[map.width, map.height];
 
             for (var y = 0; y < map.height; y++)
             {
                 for (var x = 0; x < map.width; x++)
                 {
-                    var tiles = new List<int>();
-                    var backgroundTiles = new List<int>();
-                    foreach (var layer in tileLayers)
-                    {
-                        var gid = layer.data[x + y * map.width];
-                        if (gid == 0)
-                        {
-                            continue;
-                        }
-                        tiles.Add(gid);
-                        if (!TiledProperty.IsTrue(layer.properties, "Foreground"))
-                        {
-                            backgroundTiles.Add(gid);
-                        }
-                    }
-
+                    var cell = x + y * map.width;
+                    var backgroundTiles = layers[false].Select(l => l.data[cell]).Where(gid => gid != 0).ToList();
+                    var tiles = backgroundTiles.Concat(layers[true].Select(l => l.data[cell]).Where(gid => gid != 0)).ToList();
                     if (tiles.Count == 0)
                     {
                         continue;
@@ -101,35 +88,24 @@ namespace Assets.Scripts.Export.GameMap
         {
             eventData = new List<byte>();
             nodeData = new List<byte>();
-            var eventCount = 0;
-            var nodeCount = 0;
-
             foreach (var item in Container.Data.layers.Where(l => l.objects != null).SelectMany(l => l.objects))
             {
-                switch (item.type)
+                var target = item.type == "Event" ? eventData : item.type == "Node" ? nodeData : actorData;
+                Functions_ByteSerialization.AddWord(target, (int)item.x);
+                Functions_ByteSerialization.AddWord(target, (int)item.y);
+                if (target == eventData)
                 {
-                    case "Event":
-                        Functions_ByteSerialization.AddWord(eventData, (int)item.x);
-                        Functions_ByteSerialization.AddWord(eventData, (int)item.y);
-                        Functions_ByteSerialization.AddWord(eventData, (int)item.width);
-                        Functions_ByteSerialization.AddWord(eventData, (int)item.height);
-                        eventCount++;
-                        break;
-                    case "Node":
-                        Functions_ByteSerialization.AddWord(nodeData, (int)item.x);
-                        Functions_ByteSerialization.AddWord(nodeData, (int)item.y);
-                        nodeCount++;
-                        break;
-                    default:
-                        Functions_ByteSerialization.AddWord(actorData, (int)item.x);
-                        Functions_ByteSerialization.AddWord(actorData, (int)item.y);
-                        Functions_ByteSerialization.AddWord(actorData, item.gid);
-                        break;
+                    Functions_ByteSerialization.AddWord(target, (int)item.width);
+                    Functions_ByteSerialization.AddWord(target, (int)item.height);
+                }
+                else if (target == actorData)
+                {
+                    Functions_ByteSerialization.AddWord(target, item.gid);
                 }
             }
 
-            MapRoot.EventCount = (BlitzWord)eventCount;
-            MapRoot.NodeCount = (BlitzWord)nodeCount;
+            MapRoot.EventCount = (BlitzWord)(eventData.Count / 8);
+            MapRoot.NodeCount = (BlitzWord)(nodeData.Count / 4);
         }
 
         protected void FinishHeaderSetup()
