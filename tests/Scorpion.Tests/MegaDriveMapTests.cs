@@ -40,18 +40,20 @@ namespace Scorpion.Tests
         [Fact]
         public void ExportWritesTheBanksOfALevel()
         {
-            var compiler = Export(LoadMap(), new MapContainer());
+            var map = LoadMap();
+            map.layers[1].data[4] = 1; // in front here, behind in cell 0
+            var compiler = Export(map, new MapContainer());
 
             Assert.Equal(new[] { "PI", "MT", "MD", "DP", "PP", "MN", "ME", "MI", "MH", "MA", "MB" }, compiler.Cartridge.Banks.Select(b => b.Name));
             Assert.All(compiler.Cartridge.Banks.Skip(1), bank => Assert.Equal(2, bank.ID));
             var header = Header(compiler);
-            Assert.Equal(new[] { 2, 1, 4, 4, 1, 1, 1 }, new int[] { header.WidthM1, header.HeightM1, header.PatternCount, header.AnimPatternCount, header.AnimationCount, header.EventCount, header.NodeCount });
-            Assert.Equal(new byte[] { 0, 0, 1, 0, 0, 2, 0, 0, 3, 0, 0, 4 }, Bank(compiler, "PP"));
+            Assert.Equal(new[] { 2, 1, 5, 4, 1, 1, 1 }, new int[] { header.WidthM1, header.HeightM1, header.PatternCount, header.AnimPatternCount, header.AnimationCount, header.EventCount, header.NodeCount });
+            Assert.Equal(new byte[] { 0, 0, 1, 0, 0, 2, 0, 0, 3, 0, 0, 4, 0, 0, 5 }, Bank(compiler, "PP"));
 
             // 4 base and 4 animated patterns come first: the map image's pattern 0 becomes 8, the first tile pattern (1) 9.
             Assert.Equal(8, Word(compiler.imageBank.OutBytes, compiler.ImgByteMemoryDict[1] + 2 + 6));
             Assert.Equal(new[] { 0x8000 | 9, 4, 1 << 13 | 11 }, new[] { 0, 2, 3 }.Select(cell => Word(Bank(compiler, "MB"), Block(compiler, cell))));
-            Assert.Equal(new[] { 1 << 24, 1 << 24 | 1 << 27 | 1, 1 << 26 | 2 }, new[] { 0, 4, 8 }.Select(offset => Long(Bank(compiler, "MT"), offset)));
+            Assert.Equal(new[] { 1 << 24, 1 << 24 | 1 << 27 | 1, 1 << 26 | 2, 1 << 24 | 1 << 27 | 4 }, new[] { 0, 4, 8, 16 }.Select(offset => Long(Bank(compiler, "MT"), offset)));
 
             var animation = Bank(compiler, "MI");
             Assert.Equal(4 + 4 * 132 + 4, animation.Length);

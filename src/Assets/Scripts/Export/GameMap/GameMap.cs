@@ -60,7 +60,7 @@ namespace Assets.Scripts.Export.GameMap
                         continue;
                     }
 
-                    var key = string.Join(",", tiles);
+                    var key = string.Join(",", tiles) + "/" + backgroundTiles.Count;
                     if (!LookUp.TryGetValue(key, out var data))
                     {
                         var foreground = tiles.Count > backgroundTiles.Count;
