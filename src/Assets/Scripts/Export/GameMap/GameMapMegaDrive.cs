@@ -51,7 +51,7 @@ namespace Assets.Scripts.Export.GameMap
             }
             MapRoot.AnimationCount = (BlitzWord)animatedTiles.Count;
 
-            ProcessObjects(GraphicModes.BP4, out var miscData, out var miscData2);
+            ProcessObjects(GraphicModes.BP4, out var eventData, out var nodeData);
 
             FinishHeaderSetup();
 
@@ -116,7 +116,7 @@ namespace Assets.Scripts.Export.GameMap
             compiler.Cartridge.AddBank("DP", NumericID, Functions_MegaDrive.ConvertPatternsToBytes(dynamicPatterns), CrunchMode.NoCrunch, "Dynamic pattern data for " + NumericID);
             compiler.Cartridge.AddBank("PP", NumericID, Functions_MegaDrive.ToThreeByteArray(mapPatterns), CrunchMode.NoCrunch, "Pattern data for " + NumericID);
 
-            ExportMiscData(compiler, miscData2, miscData);
+            ExportMiscData(compiler, nodeData, eventData);
 
             var animData = new List<byte>();
             foreach (var animation in animatedTiles)

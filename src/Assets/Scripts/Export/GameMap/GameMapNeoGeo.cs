@@ -71,7 +71,7 @@ namespace Assets.Scripts.Export.GameMap
 
             MapRoot.AutoAnim = (BlitzTool.BlitzWord)(Math.Max(1, animSpeed) << 8);
 
-            ProcessObjects(GraphicModes.BP4, out var miscData, out var miscData2);
+            ProcessObjects(GraphicModes.BP4, out var eventData, out var nodeData);
 
             FinishHeaderSetup();
 
@@ -103,7 +103,7 @@ namespace Assets.Scripts.Export.GameMap
             ExportMapTileData(compiler, TileCrunchModeMD);
 
             ExportMapData(compiler, nameTable.ToArray(), CrunchMode.NoCrunch, MapRestrictions.None);
-            ExportMiscData(compiler, miscData2, miscData);
+            ExportMiscData(compiler, nodeData, eventData);
         }
     }
 }
