@@ -14,7 +14,7 @@ namespace Assets.Scripts.Export.GameMap
     {
         int basePatterns = 0;
         int animPatterns = 0;
-        public GameMapMegaDrive(Compiler.Compiler_MegaDrive Compiler) : base(Compiler) {}
+        public GameMapMegaDrive(Compiler.Compiler_MegaDrive compiler) : base(compiler) {}
 
         public override int BackgroundPanelId
         {

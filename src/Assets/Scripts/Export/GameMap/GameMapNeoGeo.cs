@@ -9,7 +9,7 @@ namespace Assets.Scripts.Export.GameMap
 {
     public class GameMapNeoGeo : GameMapMegaNeo<Compiler.Compiler_NeoGeo>
     {
-        public GameMapNeoGeo(Compiler.Compiler_NeoGeo Compiler) : base(Compiler) { }
+        public GameMapNeoGeo(Compiler.Compiler_NeoGeo compiler) : base(compiler) { }
         public override int BackgroundPanelId => 0;
 
         public override void Export()
