@@ -35,7 +35,7 @@ namespace Assets.Scripts.Export.GameImage
                 image.Export(compiler);
             }
 
-            if (compiler is Compiler.Compiler_Amiga _)
+            if (compiler is Compiler.Compiler_Amiga)
             {
                 compiler.Header_Amiga.ImageCount = (BlitzTool.BlitzWord)(compiler.ImageBytes.Count / 44);
                 compiler.Log.AppendLine("ImageFrames: " + (int)compiler.Header_Amiga.ImageCount);

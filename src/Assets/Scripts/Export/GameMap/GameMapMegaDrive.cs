@@ -20,8 +20,7 @@ namespace Assets.Scripts.Export.GameMap
         {
             get
             {
-                double panel;
-                VM.VM_Constant.TryParse(Container.MD_Parallax, out panel);
+                VM.VM_Constant.TryParse(Container.MD_Parallax, out var panel);
                 return (int)panel;
             }
         }
@@ -154,7 +153,7 @@ namespace Assets.Scripts.Export.GameMap
                         {
                             if (isAnimated)
                             {
-                                data.NameTable[x, y] = (basePatterns + animPatterns);
+                                data.NameTable[x, y] = basePatterns + animPatterns;
 
                                 animPatterns++;
                                 continue;
@@ -190,7 +189,7 @@ namespace Assets.Scripts.Export.GameMap
 
                             if (isFg && !backgroundPanel)
                             {
-                                var bgPattern = GetMegadrivePattern(true, basePaletteDictionary, subPaletteDictionaries, bitmaps, tileIDs, data.BackgroundTiles.Count, x, y, tilesData, backgroundPanel, out var isFg2, out var paletteLine2);
+                                var bgPattern = GetMegadrivePattern(true, basePaletteDictionary, subPaletteDictionaries, bitmaps, tileIDs, data.BackgroundTiles.Count, x, y, tilesData, backgroundPanel, out _, out var paletteLine2);
                                 var bgAddress = FindPatternMemory(bgPattern, compiler.MD_StreamedPatterns, out var hFlip2, out var vFlip2);
 
                                 if (data.IsDynamic)
